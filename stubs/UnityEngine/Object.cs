@@ -89,8 +89,8 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
-            foreach (Component component in components.ToArray()) component.DestroyNow();
             transform.parent = null;
+            foreach (Component component in components.ToArray()) component.DestroyNow();
             Engine.scene.Remove(this);
             base.DestroyNow();
         }
