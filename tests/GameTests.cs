@@ -70,8 +70,6 @@ public class GameTests : Play
             Program.Command($"click {group.Value.c} {group.Value.r}");
     }
 
-    string RecordFile => Path.Combine(Home, "Documents", "fenrilix", "ChainShotEX", "UserData.dat");
-
     [Fact]
     public void ClearedGameIsRecordedAndShownNextRun()
     {

@@ -46,6 +46,8 @@ public abstract class Play : IDisposable
 
     protected string FaceFolder => Path.Combine(Home, MainScene.FaceFolder);
 
+    protected string RecordFile => Path.Combine(Home, "Documents", "fenrilix", "ChainShotEX", "UserData.dat");
+
     // A face of one's own in the supplement folder, chosen in prefs, so that colours show on the screen.
     protected void UseOwnFace(Func<int, int, Color32> pixel = null)
     {

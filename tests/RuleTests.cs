@@ -61,7 +61,6 @@ public class RuleTests : Play
     {
         Start();
         var score = GameObject.Find("GameMaster").GetComponent<GameScoreManager>();
-        string file = Path.Combine(Home, "Documents", "fenrilix", "ChainShotEX", "UserData.dat");
         void Game(int left, params int[] groups)
         {
             score.GameStart(8, 8, 3);
@@ -71,7 +70,7 @@ public class RuleTests : Play
         void Record(int left, int points)
         {
             Assert.Equal(new[] { left.ToString(), points.ToString() }, new[] { Shown("RecordRemain"), Shown("RecordScore") });
-            Assert.Equal((240 - left) * 100000 + points, BitArrayUtil.GetInt(File.ReadAllBytes(file), 0, 25));
+            Assert.Equal((240 - left) * 100000 + points, BitArrayUtil.GetInt(File.ReadAllBytes(RecordFile), 0, 25));
         }
 
         Game(14, 50);
