@@ -97,6 +97,9 @@ public static class Program
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>()) screen.AppendLine(text.name + ": " + text.text);
         foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>()) screen.AppendLine("[" + button.name + "] " + (button.interactable ? "on" : "off"));
         foreach (Dropdown dropdown in UnityEngine.Object.FindObjectsOfType<Dropdown>()) screen.AppendLine("<" + dropdown.name + "> " + dropdown.options[dropdown.value].text);
+        foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>().Where(image => image.enabled)) screen.AppendLine(image.name + ": " + Letter(image.sprite));
+        foreach (SpriteRenderer renderer in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(renderer => renderer.enabled && !renderer.GetComponent<GameCellController>()))
+            screen.AppendLine(renderer.name + ": " + Letter(renderer.sprite));
         foreach (string row in Field()) screen.AppendLine(row);
         return screen.ToString();
     }
@@ -109,15 +112,19 @@ public static class Program
         {
             SpriteRenderer renderer = cell.GetComponent<SpriteRenderer>();
             int c = (int)Math.Round(cell.transform.position.x + 9.5f), r = (int)Math.Round(cell.transform.position.y + 4f);
-            if (renderer.enabled && renderer.sprite && c >= 0 && c < 20 && r >= 0 && r < 12)
-            {
-                Rect rect = renderer.sprite.rect;
-                Color32 color = renderer.sprite.texture.GetAppliedPixel((int)(rect.x + rect.width / 2f), (int)(rect.y + rect.height / 2f));
-                var key = (color.r, color.g, color.b, color.a);
-                if (!letters.ContainsKey(key)) letters[key] = (char)('A' + letters.Count);
-                field[r, c] = letters[key];
-            }
+            if (renderer.enabled && c >= 0 && c < 20 && r >= 0 && r < 12) field[r, c] = Letter(renderer.sprite);
         }
         return Enumerable.Range(0, 12).Select(r => new string(Enumerable.Range(0, 20).Select(c => field[11 - r, c] == 0 ? '.' : field[11 - r, c]).ToArray())).ToArray();
+    }
+
+    // The letter of the colour seen at the centre of a sprite, '.' for none.
+    static char Letter(Sprite sprite)
+    {
+        if (!sprite) return '.';
+        Rect rect = sprite.rect;
+        Color32 color = sprite.texture.GetAppliedPixel((int)(rect.x + rect.width / 2f), (int)(rect.y + rect.height / 2f));
+        var key = (color.r, color.g, color.b, color.a);
+        if (!letters.ContainsKey(key)) letters[key] = (char)('A' + letters.Count);
+        return letters[key];
     }
 }

@@ -73,12 +73,15 @@ public class GameTests : Play
     [Fact]
     public void ClearedGameIsRecordedAndShownNextRun()
     {
-        UseOwnFace();
+        UseOwnFace((x, y) => Band[y < 480 ? y / 32 : x / 32]);
         PlayerPrefs.SetInt("UserPrefs_GameSize", 8083);
         Start();
+        string field = Shown("GameMaster");
+        Assert.Null(Shown("CongratsDisplay"));
         PlayToEnd();
         Assert.Equal("全部消えました。", Shown("Message"));
-        Assert.True(GameObject.Find("CongratsDisplay").GetComponent<SpriteRenderer>().enabled);
+        Assert.NotEqual(field, Shown("GameMaster"));
+        Assert.Matches("^[A-Z]$", Shown("CongratsDisplay"));
         Assert.Contains("[Restart] on", Program.Show());
         Assert.Equal(new[] { "0", Shown("GameScore") }, new[] { Shown("RecordRemain"), Shown("RecordScore") });
         Assert.Equal(240 * 100000 + int.Parse(Shown("GameScore")), BitArrayUtil.GetInt(File.ReadAllBytes(RecordFile), 0, 25));
@@ -152,11 +155,14 @@ public class GameTests : Play
     [Fact]
     public void ShiftShowsCellsLeftOfEachColour()
     {
+        UseOwnFace();
         Start();
         Program.Command("shift");
         int[] counts = Enumerable.Range(0, 5).Select(i => int.Parse(Shown("Count" + i))).ToArray();
         Assert.Equal(240, counts.Sum());
         Assert.All(counts, n => Assert.True(n > 0));
+        string field = string.Concat(Program.Field());
+        Assert.Equal(counts, Enumerable.Range(0, 5).Select(i => field.Count(letter => letter.ToString() == Shown("Face" + i))));
         Program.Command("unshift");
         Assert.Null(Shown("Count0"));
     }
@@ -167,11 +173,13 @@ public class GameTests : Play
         Start();
         Program.Command("ui Setting");
         Assert.Contains("<WindowSize> 1280×720", Program.Show());
+        Assert.Null(Shown("HelpPlane(Clone)"));
         Program.Command("ui Help");
-        GameObject help = GameObject.Find("HelpPlane(Clone)");
-        Assert.Equal("PlaneSprite", help.GetComponent<UnityEngine.UI.Image>().sprite.name);
-        Assert.Equal("DummyCellSprite0", help.transform.Find("DummyCellImage0").GetComponent<UnityEngine.UI.Image>().sprite.name);
-        Assert.Equal("DummyCellSprite1", help.transform.Find("DummyCellImage1").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        string[] help = new[] { "HelpPlane(Clone)", "PlaneObject", "DummyCellImage0", "DummyCellImage1", "DummyCellObject" }.Select(Shown).ToArray();
+        Assert.All(help, letter => Assert.Matches("^[A-Z]$", letter));
+        Assert.Equal(help[0], help[1]);
+        Assert.NotEqual(help[2], help[3]);
+        Assert.Equal(help[3], help[4]);
     }
 
     [Fact]
