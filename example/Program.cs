@@ -117,12 +117,15 @@ public static class Program
         return Enumerable.Range(0, 12).Select(r => new string(Enumerable.Range(0, 20).Select(c => field[11 - r, c] == 0 ? '.' : field[11 - r, c]).ToArray())).ToArray();
     }
 
+    // The colour seen at the centre of a sprite.
+    public static Color32 Centre(Sprite sprite) =>
+        sprite.texture.GetAppliedPixel((int)(sprite.rect.x + sprite.rect.width / 2f), (int)(sprite.rect.y + sprite.rect.height / 2f));
+
     // The letter of the colour seen at the centre of a sprite, '.' for none.
     static char Letter(Sprite sprite)
     {
         if (!sprite) return '.';
-        Rect rect = sprite.rect;
-        Color32 color = sprite.texture.GetAppliedPixel((int)(rect.x + rect.width / 2f), (int)(rect.y + rect.height / 2f));
+        Color32 color = Centre(sprite);
         var key = (color.r, color.g, color.b, color.a);
         if (!letters.ContainsKey(key)) letters[key] = (char)('A' + letters.Count);
         return letters[key];

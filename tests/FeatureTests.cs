@@ -8,8 +8,6 @@ using Xunit;
 // Faces, supplement folders, window, volume, loop audio, sprite helpers and the log.
 public class FeatureTests : Play
 {
-    static Color32 Centre(Sprite s) => s.texture.GetAppliedPixel((int)(s.rect.x + s.rect.width / 2f), (int)(s.rect.y + s.rect.height / 2f));
-
     static Color32 Block(int column, int row) => new Color32((byte)(column * 16), (byte)(row * 16), 77, 255);
 
     static GameObject Master => GameObject.Find("GameMaster");
@@ -29,24 +27,24 @@ public class FeatureTests : Play
         }
 
         Assert.True(Take(1024, 1024));
-        Assert.Equal(Block(5, 7), Centre(faces.GetCellSprite(2, 5, 1)));
-        Assert.Equal(Block(1, 15), Centre(faces.GetFieldSprite(true)));
-        Assert.Equal(Block(4, 15), Centre(faces.GetCongratsSprite()));
-        Assert.Equal(Block(11, 15), Centre(faces.GetInfoSprite()));
+        Assert.Equal(Block(5, 7), Program.Centre(faces.GetCellSprite(2, 5, 1)));
+        Assert.Equal(Block(1, 15), Program.Centre(faces.GetFieldSprite(true)));
+        Assert.Equal(Block(4, 15), Program.Centre(faces.GetCongratsSprite()));
+        Assert.Equal(Block(11, 15), Program.Centre(faces.GetInfoSprite()));
         Assert.True(Take(512, 512));
-        Assert.Equal(Block(5, 7), Centre(faces.GetCellSprite(2, 5, 1)));
-        Assert.Equal(Block(0, 15), Centre(faces.GetFieldSprite(false)));
+        Assert.Equal(Block(5, 7), Program.Centre(faces.GetCellSprite(2, 5, 1)));
+        Assert.Equal(Block(0, 15), Program.Centre(faces.GetFieldSprite(false)));
         Assert.True(Take(160, 64));
-        Assert.Equal(new[] { Block(3, 1), Block(3, 0) }, new[] { faces.GetCellSprite(3, 1, 1), faces.GetCellSprite(3, 0, 1) }.Select(Centre));
+        Assert.Equal(new[] { Block(3, 1), Block(3, 0) }, new[] { faces.GetCellSprite(3, 1, 1), faces.GetCellSprite(3, 0, 1) }.Select(Program.Centre));
         Assert.Equal("FieldF1", faces.GetFieldSprite(false).name);
         Assert.Null(faces.GetCongratsSprite());
         Assert.True(Take(192, 64));
-        Assert.Equal(new[] { Block(3, 1), Block(0, 0), Block(0, 1) }, new[] { faces.GetCellSprite(2, 1, 2), faces.GetFieldSprite(false), faces.GetFieldSprite(true) }.Select(Centre));
+        Assert.Equal(new[] { Block(3, 1), Block(0, 0), Block(0, 1) }, new[] { faces.GetCellSprite(2, 1, 2), faces.GetFieldSprite(false), faces.GetFieldSprite(true) }.Select(Program.Centre));
         Assert.True(Take(256, 320));
-        Assert.Equal(Block(1, 9), Centre(faces.GetCellSprite(4, 9, 0)));
+        Assert.Equal(Block(1, 9), Program.Centre(faces.GetCellSprite(4, 9, 0)));
 
         Assert.False(Take(100, 100));
-        Assert.Equal(new Color32(), Centre(faces.GetCellSprite(2, 5, 1)));
+        Assert.Equal(new Color32(), Program.Centre(faces.GetCellSprite(2, 5, 1)));
         Assert.Equal(512, faces.GetCellSprite(2, 5, 1).texture.width);
         File.Delete(file);
         Assert.False(faces.SetTexture());
@@ -63,9 +61,9 @@ public class FeatureTests : Play
         var faces = Master.GetComponent<CellSpriteProvider>();
 
         Assert.True(faces.SetTexture());
-        Assert.Equal(new[] { key[4], key[3], key[2], key[1], key[0] }, Enumerable.Range(0, 5).Select(c => Centre(faces.GetCellSprite(c, 0, 0))));
-        Assert.All(Enumerable.Range(0, 5), c => Assert.Equal(key[6], Centre(faces.GetCellSprite(c, 4, 0))));
-        Assert.Equal(key[7], Centre(faces.GetFieldSprite(false)));
+        Assert.Equal(new[] { key[4], key[3], key[2], key[1], key[0] }, Enumerable.Range(0, 5).Select(c => Program.Centre(faces.GetCellSprite(c, 0, 0))));
+        Assert.All(Enumerable.Range(0, 5), c => Assert.Equal(key[6], Program.Centre(faces.GetCellSprite(c, 4, 0))));
+        Assert.Equal(key[7], Program.Centre(faces.GetFieldSprite(false)));
     }
 
     [Fact]
@@ -82,10 +80,10 @@ public class FeatureTests : Play
         var pairs = string.Concat(before).Zip(string.Concat(after)).Distinct().ToArray();
         Assert.All(pairs, p => Assert.NotEqual(p.First, p.Second));
         Assert.Equal(pairs.Length, pairs.Select(p => p.Second).Distinct().Count());
-        Assert.Equal(Band[0], Centre(Master.GetComponent<SpriteRenderer>().sprite));
-        Assert.Equal(Band[0], Centre(GameObject.Find("CongratsDisplay").GetComponent<SpriteRenderer>().sprite));
+        Assert.Equal(Band[0], Program.Centre(Master.GetComponent<SpriteRenderer>().sprite));
+        Assert.Equal(Band[0], Program.Centre(GameObject.Find("CongratsDisplay").GetComponent<SpriteRenderer>().sprite));
         Program.Command("shift");
-        Assert.Equal(Band[15], Centre(GameObject.Find("Face0").GetComponent<Image>().sprite));
+        Assert.Equal(Band[15], Program.Centre(GameObject.Find("Face0").GetComponent<Image>().sprite));
     }
 
     static SupplementAccess Access(bool isTexture, string key = "UserPrefs_Supplement")
@@ -234,13 +232,13 @@ public class FeatureTests : Play
         Transform help = GameObject.Find("HelpPlane(Clone)").transform;
         Sprite plane = help.GetComponent<Image>().sprite;
         Assert.Equal((32f, 32f, 10f, 100f), (plane.rect.width, plane.rect.height, plane.border.x, plane.pixelsPerUnit));
-        Assert.Equal(new Color32(255, 255, 255, 255), Centre(plane));
+        Assert.Equal(new Color32(255, 255, 255, 255), Program.Centre(plane));
         SpriteRenderer planeObject = help.Find("PlaneObject").GetComponent<SpriteRenderer>();
         Assert.Same(plane, planeObject.sprite);
         Assert.Equal(new Vector2(8f, 6f), planeObject.size);
 
-        Assert.Equal(new Color32(0, 0, 255, 255), Centre(help.Find("DummyCellImage0").GetComponent<Image>().sprite));
-        Assert.Equal(new Color32(136, 153, 136, 255), Centre(help.Find("DummyCellImage1").GetComponent<Image>().sprite));
+        Assert.Equal(new Color32(0, 0, 255, 255), Program.Centre(help.Find("DummyCellImage0").GetComponent<Image>().sprite));
+        Assert.Equal(new Color32(136, 153, 136, 255), Program.Centre(help.Find("DummyCellImage1").GetComponent<Image>().sprite));
         SpriteRenderer dummyObject = help.Find("DummyCellObject").GetComponent<SpriteRenderer>();
         Assert.Equal("DummyCellSprite1", dummyObject.sprite.name);
         Assert.Equal(new Vector2(2f, 2f), dummyObject.size);

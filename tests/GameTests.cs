@@ -162,7 +162,7 @@ public class GameTests : Play
         Assert.Equal(240, counts.Sum());
         Assert.All(counts, n => Assert.True(n > 0));
         string field = string.Concat(Program.Field());
-        Assert.Equal(counts, Enumerable.Range(0, 5).Select(i => field.Count(letter => letter.ToString() == Shown("Face" + i))));
+        Assert.Equal(counts, Enumerable.Range(0, 5).Select(i => Shown("Face" + i)).Select(face => field.Count(letter => letter.ToString() == face)));
         Program.Command("unshift");
         Assert.Null(Shown("Count0"));
     }
