@@ -137,7 +137,16 @@ public class GameTests : Play
     [Fact]
     public void QuitAbortsRestartStartsAgainQuitEnds()
     {
-        Start();
+        Program.Load();
+        GameObject.Find("GameMaster").GetComponent<GameMasterController>().GameEnergize();
+        Engine.Run(0.5f);
+        // Quit while the cells still fall in, then Restart as soon as it can be clicked: the new game's field is whole.
+        Assert.True(Engine.Click("Quit"));
+        for (int frame = 0; frame < 180 && !Engine.Click("Restart"); frame++) Engine.Frame(1f / 60f);
+        Engine.Run(3f);
+        Assert.Equal("0", Shown("GameScore"));
+        Assert.DoesNotContain('.', string.Concat(Program.Field()));
+
         Program.Command("ui Quit");
         Assert.Equal("中断しました。", Shown("Message"));
         Assert.Equal("×××", Shown("GameScore"));

@@ -108,6 +108,12 @@ public class GameMasterController : MonoBehaviour
             {
                 itsGameField.GameAbort();
                 itsMessageText.text = "中断しました。";
+
+                // フィールドのシーケンス終了まで待機
+                while (itsGameField.RefBusy())
+                {
+                    yield return new WaitForSeconds(0.1f);
+                }
             }
             else
             {
