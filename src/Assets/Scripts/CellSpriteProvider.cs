@@ -61,16 +61,16 @@ public class CellSpriteProvider : MonoBehaviour
     }
     else
     {
-      Texture2D m = itsSupplementAccess.GetTexture();
-      if (m)
+      Texture2D texture = itsSupplementAccess.GetTexture();
+      if (texture)
       {
-        int w = m.width;
-        int h = m.height;
+        int w = texture.width;
+        int h = texture.height;
 
         if (w == 1024 && h == 1024)
         {
           itsFaceType = enumFaceType.NL;
-          pixels = m.GetPixels();
+          pixels = texture.GetPixels();
           GetTexture0n().SetPixels(pixels);
           itsTexture0n.Apply();
           flag = true;
@@ -78,7 +78,7 @@ public class CellSpriteProvider : MonoBehaviour
         else if (w == 512 && h == 512)
         {
           itsFaceType = enumFaceType.NS;
-          pixels = m.GetPixels();
+          pixels = texture.GetPixels();
           GetTexture0s().SetPixels(pixels);
           itsTexture0s.Apply();
           flag = true;
@@ -86,7 +86,7 @@ public class CellSpriteProvider : MonoBehaviour
         else if (w == 160 && h == 64)
         {
           itsFaceType = enumFaceType.R1;
-          pixels = m.GetPixels();
+          pixels = texture.GetPixels();
           GetTexture1().SetPixels(pixels);
           itsTexture1.Apply();
           flag = true;
@@ -94,7 +94,7 @@ public class CellSpriteProvider : MonoBehaviour
         else if (w == 192 && h == 64)
         {
           itsFaceType = enumFaceType.R2;
-          pixels = m.GetPixels();
+          pixels = texture.GetPixels();
           GetTexture2().SetPixels(pixels);
           itsTexture2.Apply();
           flag = true;
@@ -102,17 +102,17 @@ public class CellSpriteProvider : MonoBehaviour
         else if (w == 256 && h == 320)
         {
           itsFaceType = enumFaceType.R4;
-          pixels = m.GetPixels();
+          pixels = texture.GetPixels();
           GetTexture4().SetPixels(pixels);
           itsTexture4.Apply();
           flag = true;
         }
         else if (w == 256 && h == 65)
         {
-          Color[] predit = new Color[5]; // 占いの画像作成に使う一時領域
+          Color[] palette = new Color[5]; // 占いの画像作成に使う一時領域
 
           itsFaceType = enumFaceType.R3;
-          pixels = m.GetPixels(0, 0, 256, 64);
+          pixels = texture.GetPixels(0, 0, 256, 64);
           GetTexture4().SetPixels(0, 0, 256, 64, pixels);
           itsTexture4.SetPixels(0, 64, 256, 64, pixels);
           itsTexture4.SetPixels(0, 128, 256, 64, pixels);
@@ -121,27 +121,27 @@ public class CellSpriteProvider : MonoBehaviour
 
           for (int j = 0; j < 255; j += 5)
           {
-            predit[0] = m.GetPixel(j, 64);
-            predit[1] = m.GetPixel(j + 1, 64);
-            predit[2] = m.GetPixel(j + 2, 64);
-            predit[3] = m.GetPixel(j + 3, 64);
-            predit[4] = m.GetPixel(j + 4, 64);
+            palette[0] = texture.GetPixel(j, 64);
+            palette[1] = texture.GetPixel(j + 1, 64);
+            palette[2] = texture.GetPixel(j + 2, 64);
+            palette[3] = texture.GetPixel(j + 3, 64);
+            palette[4] = texture.GetPixel(j + 4, 64);
 
-            if (predit[1] != predit[0] ||
-              predit[2] != predit[0] ||
-              predit[3] != predit[0] ||
-              predit[4] != predit[0])
+            if (palette[1] != palette[0] ||
+              palette[2] != palette[0] ||
+              palette[3] != palette[0] ||
+              palette[4] != palette[0])
             {
               for (int x = 0; x < 256; x++)
               {
                 for (int y = 0; y < 64; y++)
                 {
-                  if (m.GetPixel(x, y) == predit[0])
+                  if (texture.GetPixel(x, y) == palette[0])
                   {
-                    itsTexture4.SetPixel(x, y + 64, predit[1]);
-                    itsTexture4.SetPixel(x, y + 128, predit[2]);
-                    itsTexture4.SetPixel(x, y + 192, predit[3]);
-                    itsTexture4.SetPixel(x, y + 256, predit[4]);
+                    itsTexture4.SetPixel(x, y + 64, palette[1]);
+                    itsTexture4.SetPixel(x, y + 128, palette[2]);
+                    itsTexture4.SetPixel(x, y + 192, palette[3]);
+                    itsTexture4.SetPixel(x, y + 256, palette[4]);
                   }
                 }
               }
@@ -151,7 +151,7 @@ public class CellSpriteProvider : MonoBehaviour
           itsTexture4.Apply();
 
           pixels = new Color[32 * 32]; // 占い師の画像作成に使う一時領域
-          pixels[0] = m.GetPixel(255, 64);
+          pixels[0] = texture.GetPixel(255, 64);
           for (int j = 1; j < 1024; j++)
           {
             pixels[j] = pixels[0];
@@ -162,7 +162,7 @@ public class CellSpriteProvider : MonoBehaviour
           flag = true;
         }
 
-        Destroy(m);
+        Destroy(texture);
       }
     }
 
@@ -183,37 +183,37 @@ public class CellSpriteProvider : MonoBehaviour
     if (!itsTexture0n)
     {
       itsTexture0n = new Texture2D(1024, 1024, TextureFormat.ARGB32, false);
-      Rect rrr;
+      Rect rect;
 
       for (int i = 0; i < 240; i++)
       {
-        rrr = new Rect(
-          ((float)(i % 16) * 64f) + itsSpriteOffset,
-          ((float)(15 - (i / 16)) * 64f) + itsSpriteOffset,
+        rect = new Rect(
+          ((i % 16) * 64f) + itsSpriteOffset,
+          ((15 - (i / 16)) * 64f) + itsSpriteOffset,
           itsSpriteSizeN, itsSpriteSizeN);
         itsSprites0n[i] = Sprite.Create(
-          itsTexture0n, rrr, itsSpritePivot,
+          itsTexture0n, rect, itsSpritePivot,
           itsSpriteSizeN, 0, itsSpriteType);
       }
 
-      rrr = new Rect(itsSpriteOffset, itsSpriteOffset, itsSpriteSizeN, itsSpriteSizeN);
+      rect = new Rect(itsSpriteOffset, itsSpriteOffset, itsSpriteSizeN, itsSpriteSizeN);
       itsSprites0n[240] = Sprite.Create(
-        itsTexture0n, rrr, itsSpritePivot,
+        itsTexture0n, rect, itsSpritePivot,
         itsSpriteSizeN, 0, itsSpriteType);
 
-      rrr = new Rect(64f + itsSpriteOffset, itsSpriteOffset, itsSpriteSizeN, itsSpriteSizeN);
+      rect = new Rect(64f + itsSpriteOffset, itsSpriteOffset, itsSpriteSizeN, itsSpriteSizeN);
       itsSprites0n[241] = Sprite.Create(
-        itsTexture0n, rrr, itsSpritePivot,
+        itsTexture0n, rect, itsSpritePivot,
         itsSpriteSizeN, 0, itsSpriteType);
 
-      rrr = new Rect(128f + itsSpriteOffset, itsSpriteOffset, 256f - itsSpriteOffset * 2, itsSpriteSizeN);
+      rect = new Rect(128f + itsSpriteOffset, itsSpriteOffset, 256f - itsSpriteOffset * 2, itsSpriteSizeN);
       itsSprites0n[242] = Sprite.Create(
-        itsTexture0n, rrr, itsSpritePivot,
+        itsTexture0n, rect, itsSpritePivot,
         itsSpriteSizeN, 0, itsSpriteType);
 
-      rrr = new Rect(384f + itsSpriteOffset, itsSpriteOffset, 640f - itsSpriteOffset * 2, itsSpriteSizeN);
+      rect = new Rect(384f + itsSpriteOffset, itsSpriteOffset, 640f - itsSpriteOffset * 2, itsSpriteSizeN);
       itsSprites0n[243] = Sprite.Create(
-        itsTexture0n, rrr, itsSpritePivot,
+        itsTexture0n, rect, itsSpritePivot,
         itsSpriteSizeN, 0, itsSpriteType);
     }
 
@@ -226,37 +226,37 @@ public class CellSpriteProvider : MonoBehaviour
     if (!itsTexture0s)
     {
       itsTexture0s = new Texture2D(512, 512, TextureFormat.ARGB32, false);
-      Rect rrr;
+      Rect rect;
 
       for (int i = 0; i < 240; i++)
       {
-        rrr = new Rect(
-          ((float)(i % 16) * 32f) + itsSpriteOffset,
-          ((float)(15 - (i / 16))) * 32f + itsSpriteOffset,
+        rect = new Rect(
+          ((i % 16) * 32f) + itsSpriteOffset,
+          ((15 - (i / 16)) * 32f) + itsSpriteOffset,
           itsSpriteSizeS, itsSpriteSizeS);
         itsSprites0s[i] = Sprite.Create(
-          itsTexture0s, rrr, itsSpritePivot,
+          itsTexture0s, rect, itsSpritePivot,
           itsSpriteSizeS, 0, itsSpriteType);
       }
 
-      rrr = new Rect(itsSpriteOffset, itsSpriteOffset, itsSpriteSizeS, itsSpriteSizeS);
+      rect = new Rect(itsSpriteOffset, itsSpriteOffset, itsSpriteSizeS, itsSpriteSizeS);
       itsSprites0s[240] = Sprite.Create(
-        itsTexture0s, rrr, itsSpritePivot,
+        itsTexture0s, rect, itsSpritePivot,
         itsSpriteSizeS, 0, itsSpriteType);
 
-      rrr = new Rect(32f + itsSpriteOffset, itsSpriteOffset, itsSpriteSizeS, itsSpriteSizeS);
+      rect = new Rect(32f + itsSpriteOffset, itsSpriteOffset, itsSpriteSizeS, itsSpriteSizeS);
       itsSprites0s[241] = Sprite.Create(
-        itsTexture0s, rrr, itsSpritePivot,
+        itsTexture0s, rect, itsSpritePivot,
         itsSpriteSizeS, 0, itsSpriteType);
 
-      rrr = new Rect(64f + itsSpriteOffset, itsSpriteOffset, 128f - itsSpriteOffset * 2, itsSpriteSizeS);
+      rect = new Rect(64f + itsSpriteOffset, itsSpriteOffset, 128f - itsSpriteOffset * 2, itsSpriteSizeS);
       itsSprites0s[242] = Sprite.Create(
-        itsTexture0s, rrr, itsSpritePivot,
+        itsTexture0s, rect, itsSpritePivot,
         itsSpriteSizeS, 0, itsSpriteType);
 
-      rrr = new Rect(192f + itsSpriteOffset, itsSpriteOffset, 320f - itsSpriteOffset * 2, itsSpriteSizeS);
+      rect = new Rect(192f + itsSpriteOffset, itsSpriteOffset, 320f - itsSpriteOffset * 2, itsSpriteSizeS);
       itsSprites0s[243] = Sprite.Create(
-        itsTexture0s, rrr, itsSpritePivot,
+        itsTexture0s, rect, itsSpritePivot,
         itsSpriteSizeS, 0, itsSpriteType);
     }
 
@@ -272,12 +272,12 @@ public class CellSpriteProvider : MonoBehaviour
 
       for (int i = 0; i < 10; i++)
       {
-        Rect rrr = new Rect(
-          ((float)(i % 5) * 32f) + itsSpriteOffset,
-          ((float)(1 - (i / 5)) * 32f) + itsSpriteOffset,
+        Rect rect = new Rect(
+          ((i % 5) * 32f) + itsSpriteOffset,
+          ((1 - (i / 5)) * 32f) + itsSpriteOffset,
           itsSpriteSizeS, itsSpriteSizeS);
         itsSprites1[i] = Sprite.Create(
-          itsTexture1, rrr, itsSpritePivot,
+          itsTexture1, rect, itsSpritePivot,
           itsSpriteSizeS, 0, itsSpriteType);
       }
     }
@@ -294,12 +294,12 @@ public class CellSpriteProvider : MonoBehaviour
 
       for (int i = 0; i < 12; i++)
       {
-        Rect rrr = new Rect(
-          ((float)(i % 6) * 32f) + itsSpriteOffset,
-          ((float)(1 - (i / 6)) * 32f) + itsSpriteOffset,
+        Rect rect = new Rect(
+          ((i % 6) * 32f) + itsSpriteOffset,
+          ((1 - (i / 6)) * 32f) + itsSpriteOffset,
           itsSpriteSizeS, itsSpriteSizeS);
         itsSprites2[i] = Sprite.Create(
-          itsTexture2, rrr, itsSpritePivot,
+          itsTexture2, rect, itsSpritePivot,
           itsSpriteSizeS, 0, itsSpriteType);
       }
     }
@@ -316,12 +316,12 @@ public class CellSpriteProvider : MonoBehaviour
 
       for (int i = 0; i < 80; i++)
       {
-        Rect rrr = new Rect(
-          ((float)(i % 8) * 32f) + itsSpriteOffset,
-          ((float)(9 - (i / 8)) * 32f) + itsSpriteOffset,
+        Rect rect = new Rect(
+          ((i % 8) * 32f) + itsSpriteOffset,
+          ((9 - (i / 8)) * 32f) + itsSpriteOffset,
           itsSpriteSizeS, itsSpriteSizeS);
         itsSprites4[i] = Sprite.Create(
-          itsTexture4, rrr, itsSpritePivot,
+          itsTexture4, rect, itsSpritePivot,
           itsSpriteSizeS, 0, itsSpriteType);
       }
     }
@@ -336,10 +336,10 @@ public class CellSpriteProvider : MonoBehaviour
     {
       itsTextureF = new Texture2D(32, 32, TextureFormat.ARGB32, false);
 
-      Rect rrr = new Rect(
+      Rect rect = new Rect(
         itsSpriteOffset, itsSpriteOffset, itsSpriteSizeS, itsSpriteSizeS);
       itsSpriteF = Sprite.Create(
-        itsTextureF, rrr, itsSpritePivot,
+        itsTextureF, rect, itsSpritePivot,
         itsSpriteSizeS, 0, itsSpriteType);
     }
 
