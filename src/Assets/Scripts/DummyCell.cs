@@ -6,8 +6,6 @@ public class DummyCellImageSetup : MonoBehaviour
 
   private void Start()
   {
-    var rrr = GetComponent<UnityEngine.UI.Image>();
-
     switch (itsIndex)
     {
     case 0:
@@ -29,21 +27,21 @@ public class DummyCellObjectSetup : MonoBehaviour
 
   private void Start()
   {
-    var rrr = GetComponent<SpriteRenderer>();
-    var vvv = rrr.size;
+    var theSpriteRenderer = GetComponent<SpriteRenderer>();
+    var theSpriteSize = theSpriteRenderer.size;
 
     switch (itsIndex)
     {
     case 0:
-      rrr.sprite = DummyCellProvider.GetCellSprite();
+      theSpriteRenderer.sprite = DummyCellProvider.GetCellSprite();
       break;
 
     case 1:
-      rrr.sprite = DummyCellProvider.GetBackSprite();
+      theSpriteRenderer.sprite = DummyCellProvider.GetBackSprite();
       break;
     }
 
-    rrr.size = vvv;
+    theSpriteRenderer.size = theSpriteSize;
 
     Destroy(this);
   }
@@ -79,35 +77,35 @@ public class DummyCellProvider : MonoBehaviour
   //-------------------------------------------------
   private static void MakeSprite()
   {
-    Color32[] p = new Color32[512];
-    Color32 col0 = new Color32(0, 0, 255, 255);
-    Color32 col1 = new Color32(136, 153, 136, 255);
+    Color32[] thePixels = new Color32[512];
+    Color32 theCellColor = new Color32(0, 0, 255, 255);
+    Color32 theBackColor = new Color32(136, 153, 136, 255);
     int i, x, y;
 
-    for (x = 0; x < 16; x++)
+    for (y = 0; y < 16; y++)
     {
-      for (y = 0; y < 16; y++)
+      for (x = 0; x < 16; x++)
       {
-        i = (x * 32) + y;
+        i = (y * 32) + x;
 
-        p[i] = col0;
-        p[i + 16] = col1;
+        thePixels[i] = theCellColor;
+        thePixels[i + 16] = theBackColor;
       }
     }
 
     itsDummyTexture = new Texture2D(32, 16, TextureFormat.ARGB32, false);
-    itsDummyTexture.SetPixels32(p);
+    itsDummyTexture.SetPixels32(thePixels);
     itsDummyTexture.Apply();
 
-    Vector2 p0 = new Vector2(0.5f, 0.5f);
-    float p1 = 14f;
-    uint p2 = 0;
-    SpriteMeshType p3 = SpriteMeshType.FullRect;
+    Vector2 thePivot = new Vector2(0.5f, 0.5f);
+    float theDpi = 14f;
+    uint theExtrude = 0;
+    SpriteMeshType theSpriteMeshType = SpriteMeshType.FullRect;
 
     itsDummySprite = new Sprite[2];
-    itsDummySprite[0] = Sprite.Create(itsDummyTexture, new Rect(1f, 1f, 14f, 14f), p0, p1, p2, p3);
+    itsDummySprite[0] = Sprite.Create(itsDummyTexture, new Rect(1f, 1f, 14f, 14f), thePivot, theDpi, theExtrude, theSpriteMeshType);
     itsDummySprite[0].name = "DummyCellSprite0";
-    itsDummySprite[1] = Sprite.Create(itsDummyTexture, new Rect(17f, 1f, 14f, 14f), p0, p1, p2, p3);
+    itsDummySprite[1] = Sprite.Create(itsDummyTexture, new Rect(17f, 1f, 14f, 14f), thePivot, theDpi, theExtrude, theSpriteMeshType);
     itsDummySprite[1].name = "DummyCellSprite1";
   }
 }
