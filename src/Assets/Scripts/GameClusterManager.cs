@@ -60,9 +60,9 @@ public class GameClusterManager : MonoBehaviour
   // クラスタ情報を作成してクラスタ数を返す
   public int MakeClusterTable()
   {
-    int rr = 0;
-    int cs, dn;
-    int ctid;
+    int theClusterCount = 0;
+    int theNeighborSize, theClusterSize;
+    int theNeighbor;
 
     // セル情報とリンク情報をクリアしておく
     for(int i = 0; i < 240; i++)
@@ -76,64 +76,64 @@ public class GameClusterManager : MonoBehaviour
       if (0 <= itsFieldColor[i] && itsClusterTable[i].id < 0)
       {
         itsClusterTable[i].id = i;
-        dn = 1;
+        theClusterSize = 1;
 
         for(int j = 0; j < 4; j++)
         {
-          ctid = itsClusterTable[i].neighbor[j];
+          theNeighbor = itsClusterTable[i].neighbor[j];
 
-          if (0 <= ctid)
+          if (0 <= theNeighbor)
           {
-            cs = TestNeighbor(ctid, i, itsFieldColor[i], j);
+            theNeighborSize = TestNeighbor(theNeighbor, i, itsFieldColor[i], j);
 
-            if (0 < cs)
+            if (0 < theNeighborSize)
             {
-              dn += cs;
+              theClusterSize += theNeighborSize;
               itsLinkIndex[i] += itsLinkN[j];
             }
           }
         }
 
-        itsClusterTable[i].size = dn;
+        itsClusterTable[i].size = theClusterSize;
 
-        if (1 < dn)
+        if (1 < theClusterSize)
         {
-          rr++;
+          theClusterCount++;
         }
       }
     }
 
-    return rr; // クラスタ数を返す
+    return theClusterCount; // クラスタ数を返す
   }
 
   //-------------------------------------------------
   // 近傍点の状態を再帰的に調べる
   private int TestNeighbor(int theTestCell, int theClusterId, int theColor, int theDirection)
   {
-    int rr = 0;
+    int theCellCount = 0;
 
     if (itsClusterTable[theTestCell].id < 0)
     {
       if (itsFieldColor[theTestCell] == theColor)
       {
         itsClusterTable[theTestCell].id = theClusterId;
-        int kk;
-        int td;
-        rr = 1;
+        int theNeighborSize;
+        int theNeighbor;
+        theCellCount = 1;
 
         for(int i = 0; i < 4; i++)
         {
           if ((i + 2) % 4 != theDirection)
           {
-            td = itsClusterTable[theTestCell].neighbor[i];
+            theNeighbor = itsClusterTable[theTestCell].neighbor[i];
 
-            if(0 <= td)
+            if(0 <= theNeighbor)
             {
-              kk = TestNeighbor(td, theClusterId, theColor, i);
+              theNeighborSize = TestNeighbor(theNeighbor, theClusterId, theColor, i);
 
-              if(0 < kk)
+              if(0 < theNeighborSize)
               {
-                rr += kk;
+                theCellCount += theNeighborSize;
                 itsLinkIndex[theTestCell] += itsLinkN[i];
               }
             }
@@ -150,10 +150,10 @@ public class GameClusterManager : MonoBehaviour
     {
       // 同時判定してきた
       itsLinkIndex[theTestCell] += itsLinkR[theDirection];
-      rr = -1;
+      theCellCount = -1;
     }
 
-    return rr;
+    return theCellCount;
   }
 
   //-------------------------------------------------
