@@ -104,10 +104,8 @@ public class GameFieldManager : MonoBehaviour
 
     private void Start()
     {
-        Transform theFieldParent = transform.transform;
+        Transform theFieldParent = transform;
         itsFieldGuard = theFieldParent.Find("FieldGuard").gameObject;
-
-        CellSpriteProvider theCellSprites = GetComponent<CellSpriteProvider>();
 
         // フィールドセルオブジェクトの生成
         GameObject theCellObject;
@@ -120,7 +118,7 @@ public class GameFieldManager : MonoBehaviour
             theCellObject.transform.parent = theFieldParent;
 
             theCellController = theCellObject.GetComponent<GameCellController>();
-            theCellController.Initialize(this, i, theCellSprites);
+            theCellController.Initialize(this, i, itsSpriteProvider);
 
             itsCellInstance[i] = theCellController;
             itsFieldTable[i] = null;
@@ -643,15 +641,15 @@ public class GameFieldManager : MonoBehaviour
     // イベントハンドラ
     public void CellClickField(GameCellController theCell, Vector2Int thePosition)
     {
-        int theClusterId;
+        int theClusterSize;
 
         int i = thePosition.y * 20 + thePosition.x;
 
         if (itsFieldTable[i] == theCell)
         {
             // クラスタの消去
-            theClusterId = itsClusterManager.GetCluster(i);
-            if (1 < theClusterId)
+            theClusterSize = itsClusterManager.GetCluster(i);
+            if (1 < theClusterSize)
             {
                 itsFieldGuard.SetActive(true);
 
@@ -671,11 +669,11 @@ public class GameFieldManager : MonoBehaviour
                 }
 
                 // 消去音を再生
-                float theVolume = itsDeleteSndVolume1 + itsDeleteSndVolumeD * Mathf.Clamp(theClusterId - 2, 0, 10);
+                float theVolume = itsDeleteSndVolume1 + itsDeleteSndVolumeD * Mathf.Clamp(theClusterSize - 2, 0, 10);
                 itsAudio.PlayOneShot(itsDeleteSndClip, theVolume);
 
                 // スコアの設定
-                itsScoreManager.CellDelete(theClusterId);
+                itsScoreManager.CellDelete(theClusterSize);
 
                 // クラスタ移動判定を破棄
                 itsClusterInId = -1;
