@@ -74,7 +74,7 @@ public class ScreenManager : MonoBehaviour {
 	
 	private void SetupAspect() {
 		itsCurrentAspect = (90f * itsCurrentWidth) / itsCurrentHeight;
-		itsAspectScale = (float)itsCurrentAspect / itsBaseAspect;
+		itsAspectScale = itsCurrentAspect / itsBaseAspect;
 		if (itsAspectScale == 1f) {
 			if (itsCamera) {
 				itsCamera.enabled = false;

@@ -3,7 +3,7 @@ using UnityEngine;
 // セルオブジェクトが持つモーター
 public class GameCellMotor : MonoBehaviour
 {
-  private static readonly Vector2 itsPositionOffset = new Vector3(-9.5f, -4.0f);
+  private static readonly Vector2 itsPositionOffset = new Vector2(-9.5f, -4.0f);
 
   private Transform itsTransform;
   private Vector3 itsCurrentPosition;
@@ -80,7 +80,7 @@ public class GameCellMotor : MonoBehaviour
   {
     if(itsMotorPhase == enumMotorPhase.STOP)
     {
-      itsTargetPosition = (Vector2)theTargetPosition + itsPositionOffset;
+      itsTargetPosition = theTargetPosition + itsPositionOffset;
       itsMoveTarget = itsTargetPosition.y;
       itsMovePosition = itsTransform.position.y;
       itsMotorPhase = enumMotorPhase.FALL;
@@ -94,7 +94,7 @@ public class GameCellMotor : MonoBehaviour
   {
     if (itsMotorPhase == enumMotorPhase.STOP)
     {
-      itsTargetPosition = (Vector2)theTargetPosition + itsPositionOffset;
+      itsTargetPosition = theTargetPosition + itsPositionOffset;
       itsMoveTarget = itsTargetPosition.x;
       itsMovePosition = itsTransform.position.x;
       itsMotorPhase = enumMotorPhase.SKID;
@@ -105,7 +105,7 @@ public class GameCellMotor : MonoBehaviour
   // 初期位置を代入
   public void SetInitialPosition(Vector2Int theValue)
   {
-    itsInitialPosition = (Vector2)theValue + itsPositionOffset;
+    itsInitialPosition = theValue + itsPositionOffset;
     itsStandbyPosition =
       itsInitialPosition + new Vector2(0, 12.5f + (itsInitialPosition.y * 0.1f));
   }

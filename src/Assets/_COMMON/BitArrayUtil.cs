@@ -8,7 +8,7 @@ public static class BitArrayUtil {
 	private	static readonly	byte[]		theBitTableN = {254, 253, 251, 247, 239, 223, 191, 127};
 
 	public static void SetBit(byte[] theByteArrey, int thePosition, bool theValue) {
-		int thePointer = (int)thePosition / 8;
+		int thePointer = thePosition / 8;
 		int theRemind = thePosition % 8;
 		if (thePointer < theByteArrey.Length) {
 			if (theValue) {
@@ -23,7 +23,7 @@ public static class BitArrayUtil {
 
 	public static bool GetBit(byte[] theByteArrey, int thePosition) {
 		bool ret = false;
-		int thePointer = (int)thePosition / 8;
+		int thePointer = thePosition / 8;
 		int theRemind = thePosition % 8;
 		if (thePointer < theByteArrey.Length) {
 			ret = 0 < (theByteArrey[thePointer] & theBitTableP[theRemind]);
