@@ -35,10 +35,9 @@ public static class BitArrayUtil {
 
 	public static void SetInt(byte[] theByteArrey, int thePosition, int theLength, int theValue) {
 		int maxCount = thePosition + theLength -1;
-		int thenValue = theValue;
 		for (int i = 0; i < theLength; i++) {
-			SetBit(theByteArrey, maxCount - i, 0 < (thenValue % 2));
-			thenValue /= 2;
+			SetBit(theByteArrey, maxCount - i, 0 < (theValue % 2));
+			theValue /= 2;
 		}
 	}
 
