@@ -45,15 +45,15 @@ public class CellSpriteProvider : MonoBehaviour
   public bool SetTexture()
   {
     bool flag = false;
-    int n = PlayerPrefs.GetInt("UserPrefs_FaceIndex", 0);
+    int faceIndex = PlayerPrefs.GetInt("UserPrefs_FaceIndex", 0);
     Color[] pixels;
 
-    if (0 <= n)
+    if (0 <= faceIndex)
     {
-      if (n < itsBuiltinFaces.Length)
+      if (faceIndex < itsBuiltinFaces.Length)
       {
         itsFaceType = enumFaceType.NL;
-        pixels = itsBuiltinFaces[n].GetPixels();
+        pixels = itsBuiltinFaces[faceIndex].GetPixels();
         GetTexture0n().SetPixels(pixels);
         itsTexture0n.Apply();
         flag = true;
