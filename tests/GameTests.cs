@@ -174,6 +174,10 @@ public class GameTests : Play
         Assert.Equal(counts, Enumerable.Range(0, 5).Select(i => Shown("Face" + i)).Select(face => field.Count(letter => letter.ToString() == face)));
         Program.Command("unshift");
         Assert.Null(Shown("Count0"));
+        Program.Command("shift");
+        Program.Command("ui Quit");
+        Program.Command("ui Quit");
+        Assert.Null(Shown("Count0"));
     }
 
     [Fact]

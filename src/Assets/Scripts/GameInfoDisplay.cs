@@ -62,6 +62,11 @@ public class GameInfoDisplay : MonoBehaviour
         if (theValue != itsActiveFlag)
         {
             itsActiveFlag = theValue;
+            if (!theValue && itsVisibleFlag)
+            {
+                itsVisibleFlag = false;
+                itsPanel.SetActive(false);
+            }
         }
     }
 }
