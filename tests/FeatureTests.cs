@@ -167,6 +167,10 @@ public class FeatureTests : Play
         Program.Command("ui WindowSize 4");
         Assert.Contains("window 1920x1080 full screen", Screen());
         Assert.Contains("<WindowSize> フルスクリーン", Screen());
+        Program.Command("window 1280 720");
+        UnityEngine.Screen.SetResolution(1280, 720, true);
+        Program.Command("wait 0.5");
+        Assert.Contains("window 1920x1080 full screen", Screen());
         Program.Command("ui ResetWindow");
         Assert.Contains("window 1280x720 windowed", Screen());
         Assert.Contains("<WindowSize> 1280×720", Screen());

@@ -50,6 +50,9 @@ public class ScreenManager : MonoBehaviour {
 			ResetWindow();
 		}
 		while (true) {
+			if (!Screen.fullScreen) {
+				itsFullscreenFlag = false;
+			}
 			if (Screen.fullScreen && !itsFullscreenFlag) {
 				FullScreenWindow();
 			} else if (itsCurrentWidth != Screen.width || itsCurrentHeight != Screen.height) {
