@@ -107,7 +107,7 @@ public class FeatureTests : Play
     public void SupplementListsBothFoldersAndRemembersTheChoice()
     {
         WriteImage(Path.Combine(FaceFolder, "a.png"), 160, 64, (x, y) => Band[0]);
-        WriteImage(Path.Combine(FaceFolder, "b.jpg"), 192, 64, (x, y) => Band[1], jpeg: true);
+        WriteImage(Path.Combine(FaceFolder, "b.JPG"), 192, 64, (x, y) => Band[1], jpeg: true);
         File.WriteAllText(Path.Combine(FaceFolder, "note.txt"), "text one");
         WriteImage(Path.Combine(PictureFolder, "c.png"), 32, 16, (x, y) => Band[2]);
         SupplementAccess access = Access(true);

@@ -143,6 +143,7 @@ public class SupplementAccess : MonoBehaviour {
 	}
 
 	private bool TestExtension(string theExtension) {
+		theExtension = theExtension.ToLowerInvariant();
 		if (this.isTexture) {
 			return theExtension == ".png" || theExtension == ".jpg" || theExtension == ".jpeg";
 		}
