@@ -127,6 +127,8 @@ public class FeatureTests : Play
         Assert.Equal(2, access.RefCurrentDomain());
         Assert.Equal(32, access.GetTexture().width);
         Assert.False(access.SelectMember(2, 1));
+        File.WriteAllText(Path.Combine(PictureFolder, "c.png"), "no image");
+        Assert.Null(access.GetTexture());
 
         access = Access(false, "UserPrefs_Text");
         Assert.Equal(new[] { "note" }, access.RefDomain1Display());

@@ -365,7 +365,10 @@ public class SupplementAccess : MonoBehaviour {
 			}
 			if (tmpIndicates) {
 				tmpTexture = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-				tmpTexture.LoadImage(tmpRawData);
+				if (!tmpTexture.LoadImage(tmpRawData)) {
+					Destroy(tmpTexture);
+					tmpTexture = null;
+				}
 			}
 		}
 		return tmpTexture;
